@@ -1,0 +1,111 @@
+using Newtonsoft.Json;
+using GARTARO.C1.Core.License.Interfaces;
+using System.Collections.Generic;
+
+namespace GARTARO.C1.IdentityManagement.TEST.Mother;
+
+public static class ActivationRequestMother
+{
+    /// <summary>
+    /// These key names match the ones ActivationRequest writes, so JSON built here can be compared
+    /// with ActivationRequest.Serialize output.
+    /// </summary>
+    private const string c_registrationKeyKey = "registrationKey";
+    private const string c_emailKey = "email";
+    private const string c_activationTokenKey = "activation";
+    private const string c_computerNameKey = "computerName";
+    private const string c_platformKey = "platform";
+    public const string c_platformValue = "PC";
+    private static readonly string c_computerNameValue = System.Environment.MachineName;
+    private const string c_profileId = "profileId";
+    private const string c_clientVersion = "clientVersion";
+    private const string c_licenseCode = "licenseCode";
+    private const string c_hardwareId = "hardwareId";
+
+    /// <summary>
+    /// Builds a request with an empty email, the machine name as computer name and placeholder
+    /// values for the rest.
+    /// </summary>
+    internal static ActivationRequest GetValidRequest()
+    {
+        string emailKey = string.Empty;
+        string activationTokenKey = "activationTokenKey";
+        // The platform value lands in the computerName slot of the next overload, and the computer
+        // name lands in profileId, because the overload's parameter order differs from
+        // ActivationRequest's.
+        string platformKey = c_platformValue;
+        string computerNameKey = c_computerNameValue;
+
+
+        ActivationRequest request = GetValidRequest(emailKey, activationTokenKey, platformKey, computerNameKey);
+
+        return request;
+    }
+
+    /// <summary>
+    /// The parameters are forwarded by position, so the platform and computer name values fill the
+    /// computer name and profile id slots of the request; the platform itself is always fixed
+    /// inside ActivationRequest.
+    /// </summary>
+    internal static ActivationRequest GetValidRequest(string emailKey, string activationTokenKey, string platformKey, string computerNameKey)
+    {
+        string registrationKey = "registrationKey";
+        string profileIdValue = "e124332d-17a1-4c49-8e77-61e3f14fc65f";
+        string clientVersionValue = "16.0.1";
+        string licenseCodeValue = "DEVICE123";
+        string hardwareIdValue = "{84BD7F7F-2845-EBE5-E52C-2D191ED6E77A}";
+
+        ActivationRequest request = new ActivationRequest(registrationKey, emailKey, activationTokenKey, computerNameKey, profileIdValue, clientVersionValue, licenseCodeValue, hardwareIdValue);
+        return request;
+    }
+
+    /// <summary>
+    /// With no profile passed, the stored registration key, email and profile id come from a
+    /// freshly initialized profile, and licence code and hardware id are empty strings.
+    /// </summary>
+    internal static string GetValidRequestJson(IProfileInfo argProfileInfo = null)
+    {
+        if (argProfileInfo == null)
+        {
+            argProfileInfo = IProfileInfo.GetInitializedObject();
+        }
+        string registrationKey = argProfileInfo.GetStoredRegistrationKeyGuid();
+        string emailKeyValue = argProfileInfo.GetStoredAccountEmail();
+        string activationTokenValue = "activationTokenKey";
+        string profileIdValue = argProfileInfo.GetStoredProfileID();
+        string platformValue = c_platformValue;
+        string computerNameValue = c_computerNameValue;
+        string licenseCodeValue = string.Empty;
+        string hardwareIdValue = string.Empty;
+
+        string json = GetValidRequestJsonString(registrationKey, emailKeyValue, activationTokenValue, profileIdValue, platformValue, computerNameValue, licenseCodeValue, hardwareIdValue);
+
+        return json;
+    }
+
+    /// <summary>
+    /// The client version is always "16.0.0" here, whatever version the request under test carries,
+    /// so a comparison with a request built through GetValidRequest ("16.0.1") differs in that
+    /// field.
+    /// </summary>
+    public static string GetValidRequestJsonString(string argRegistrationKey, string argEmailKeyValue, string argActivationTokenValue, string argProfileIdValue, string argPlatformValue, string argComputerNameValue, string argLicenseCodeValue, string argHardwareIdValue)
+    {
+        Dictionary<string, string> requestDictionary = new Dictionary<string, string>()
+        {
+            { c_registrationKeyKey, argRegistrationKey },
+            { c_emailKey, argEmailKeyValue },
+            { c_platformKey, argPlatformValue},
+            { c_computerNameKey, argComputerNameValue},
+            { c_activationTokenKey, argActivationTokenValue},
+            { c_profileId, argProfileIdValue },
+            { c_clientVersion, "16.0.0" },
+            { c_licenseCode, argLicenseCodeValue },
+            { c_hardwareId, argHardwareIdValue }
+        };
+
+        // Indented formatting and this key insertion order must match ActivationRequest.Serialize
+        // for string equality to hold.
+        string json = JsonConvert.SerializeObject(requestDictionary, Formatting.Indented);
+        return json;
+    }
+}

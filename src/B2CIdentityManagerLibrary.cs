@@ -2,7 +2,7 @@ using Microsoft.Identity.Client;
 using GARTARO.C1.Core.License.Interfaces;
 using GARTARO.C1.Framework;
 using GARTARO.C1.IdentityManagement.Interfaces;
-using GARTARO.ResharperAnnotations;
+using JetBrains.Annotations;
 using System.Net.Http;
 using System.Reflection;
 

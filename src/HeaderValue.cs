@@ -1,6 +1,6 @@
 using System.Net.Http.Headers;
 
-using GARTARO.ResharperAnnotations;
+using JetBrains.Annotations;
 
 namespace GARTARO.C1.IdentityManagement;
 

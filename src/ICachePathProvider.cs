@@ -1,0 +1,6 @@
+namespace GARTARO.C1.IdentityManagement;
+
+public interface ICachePathProvider
+{
+    bool CreateCacheRootDirectoryIfNotExists();
+}

@@ -34,7 +34,7 @@ app.MapGet("/tfp/{tenant}/{policy}/oauth2/v2.0/authorize", (HttpRequest request)
         new Dictionary<string, string> { ["code"] = Issue(codes), ["state"] = request.Query["state"] }));
 });
 
-app.MapPost("/tfp/{tenant}/{policy}/oauth2/v2.0/token", async (HttpRequest request, string tenant, string policy) =>
+app.MapPost("/tfp/{tenant}/{policy}/oauth2/v2.0/token", async (HttpRequest request, string policy) =>
 {
     IFormCollection form = await request.ReadFormAsync();
     bool granted = (string)form["grant_type"] switch

@@ -232,11 +232,12 @@ public class B2CIdentityManagerLibrary : IIdentityManagerLibrary
             finally
             {
                 // The delay also runs after the final failed attempt, so a full failure with
-                // retries takes about 2 × 10 = 20 seconds before returning.
+                // retries takes about 2 × 10 = 20 seconds before returning. Once the caller cancels,
+                // the delay throws at once and no retry follows.
                 if (acquireTokenError && argRetryIfFailed)
                 {
                     await Task.Delay(
-                            TimeSpan.FromSeconds(B2CConfig.c_tokenAcquisitionRetryDelayInSeconds));
+                            TimeSpan.FromSeconds(B2CConfig.c_tokenAcquisitionRetryDelayInSeconds), argCancellationToken);
                     retryCount++;
                 }
             }
@@ -245,8 +246,8 @@ public class B2CIdentityManagerLibrary : IIdentityManagerLibrary
                acquireTokenError && retryCount < B2CConfig.c_numberOfTokenAcquisitionRetryAttempts);
 
         // Only the last attempt's outcome counts: offline if it ended in a network error or
-        // cancellation, otherwise interactive sign-in is required. Exceptions of other types
-        // propagate and skip this callback.
+        // cancellation, otherwise interactive sign-in is required. Exceptions of other types, and
+        // the caller's cancellation when retries are on, propagate and skip this callback.
         if (acquireTokenError)
         {
             ActivationResults.ActivationResponseEnum response =

@@ -31,12 +31,12 @@ public class CacheSerializer
                 // of the file never overlap within the process.
                 m_logFunction($"Msal cache - before access invoked, HasTokens = {args.HasTokens} Account = {args.Account?.HomeAccountId}");
 
-                // A missing file passes null, giving MSAL an empty cache. Decryption uses machine
-                // scope, so any user on this machine can decrypt the file, and a file from another
-                // machine fails and is logged.
+                // A missing file passes null, giving MSAL an empty cache. Decryption uses the current
+                // user's scope, so other users on this machine cannot decrypt the file, and a file from
+                // another user or machine fails and is logged.
                 args.TokenCache.DeserializeMsalV3(!File.Exists(argCacheFilePath)
                     ? null
-                    : ProtectedData.Unprotect(File.ReadAllBytes(argCacheFilePath), null, DataProtectionScope.LocalMachine));
+                    : Unprotect(File.ReadAllBytes(argCacheFilePath)));
 
                 m_logFunction($"Msal cache - before access, HasTokens = {args.HasTokens} Account = {args.Account?.HomeAccountId} file deserialization was success");
 
@@ -47,6 +47,20 @@ public class CacheSerializer
                 m_logFunction($"Msal cache error in {nameof(DeserializeCache)}. Message: " + e.Message);
                 return false;
             }
+        }
+    }
+
+    // A file written for the whole machine by an earlier version still loads; the next change
+    // writes it back for the current user.
+    private static byte[] Unprotect([NotNull] byte[] argEncryptedCache)
+    {
+        try
+        {
+            return ProtectedData.Unprotect(argEncryptedCache, null, DataProtectionScope.CurrentUser);
+        }
+        catch (CryptographicException)
+        {
+            return ProtectedData.Unprotect(argEncryptedCache, null, DataProtectionScope.LocalMachine);
         }
     }
 
@@ -81,8 +95,8 @@ public class CacheSerializer
                 //if the access operation resulted in a cache update.
                 m_logFunction($"Msal cache - after access invoked, HasTokens = {args.HasTokens} Account = {args.Account?.HomeAccountId}");
 
-                // Overwrites the whole file with the current cache encrypted for this machine.
-                File.WriteAllBytes(argCacheFilePath, ProtectedData.Protect(args.TokenCache.SerializeMsalV3(), null, DataProtectionScope.LocalMachine));
+                // Overwrites the whole file with the current cache encrypted for this user.
+                File.WriteAllBytes(argCacheFilePath, ProtectedData.Protect(args.TokenCache.SerializeMsalV3(), null, DataProtectionScope.CurrentUser));
 
                 m_logFunction($"Msal cache - after access, HasTokens = {args.HasTokens} Account = {args.Account?.HomeAccountId} file serialization was success");
 

@@ -1,7 +1,8 @@
 // Stand-in for Windows' DPAPI (System.Security.Cryptography.ProtectedData), compiled only where the
-// served package cannot run (not Windows). It really encrypts: AES under a key derived from this
-// machine's name and the optional entropy, the IV stored before the cipher text, so data written on
-// another machine fails to decrypt. The scope is not told apart: both are bound to the machine.
+// served package cannot run (not Windows). It really encrypts: AES-GCM under a key derived from this
+// machine's name, the user's name for CurrentUser scope, and the optional entropy, with the nonce and
+// tag stored before the cipher text, so data written on another machine or, in CurrentUser scope, by
+// another user fails to decrypt.
 using System.Text;
 
 namespace System.Security.Cryptography;
@@ -14,23 +15,31 @@ internal enum DataProtectionScope
 
 internal static class ProtectedData
 {
+    private const int c_nonceSize = 12;
+    private const int c_tagSize = 16;
+
     public static byte[] Protect(byte[] userData, byte[] optionalEntropy, DataProtectionScope scope)
     {
-        using Aes aes = CreateAes(optionalEntropy);
-        return aes.IV.Concat(aes.EncryptCbc(userData, aes.IV)).ToArray();
+        byte[] nonce = RandomNumberGenerator.GetBytes(c_nonceSize);
+        byte[] tag = new byte[c_tagSize];
+        byte[] cipherText = new byte[userData.Length];
+        using AesGcm aes = new AesGcm(CreateKey(optionalEntropy, scope), c_tagSize);
+        aes.Encrypt(nonce, userData, cipherText, tag);
+        return [.. nonce, .. tag, .. cipherText];
     }
 
     public static byte[] Unprotect(byte[] encryptedData, byte[] optionalEntropy, DataProtectionScope scope)
     {
-        using Aes aes = CreateAes(optionalEntropy);
-        int ivLength = aes.BlockSize / 8;
-        return aes.DecryptCbc(encryptedData.AsSpan(ivLength), encryptedData.AsSpan(0, ivLength));
+        byte[] plainText = new byte[encryptedData.Length - c_nonceSize - c_tagSize];
+        using AesGcm aes = new AesGcm(CreateKey(optionalEntropy, scope), c_tagSize);
+        aes.Decrypt(encryptedData.AsSpan(0, c_nonceSize), encryptedData.AsSpan(c_nonceSize + c_tagSize),
+            encryptedData.AsSpan(c_nonceSize, c_tagSize), plainText);
+        return plainText;
     }
 
-    private static Aes CreateAes(byte[] optionalEntropy)
+    private static byte[] CreateKey(byte[] optionalEntropy, DataProtectionScope scope)
     {
-        Aes aes = Aes.Create();
-        aes.Key = SHA256.HashData(Encoding.UTF8.GetBytes(Environment.MachineName).Concat(optionalEntropy ?? []).ToArray());
-        return aes;
+        string owner = scope == DataProtectionScope.CurrentUser ? Environment.MachineName + "\\" + Environment.UserName : Environment.MachineName;
+        return SHA256.HashData(Encoding.UTF8.GetBytes(owner).Concat(optionalEntropy ?? []).ToArray());
     }
 }

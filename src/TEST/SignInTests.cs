@@ -2,6 +2,7 @@ using GARTARO.C1.Core.License.Interfaces;
 using GARTARO.C1.IdentityManagement.Interfaces;
 using Microsoft.Identity.Client;
 using System.Diagnostics;
+using System.Security.Cryptography;
 using System.Text;
 using Xunit;
 
@@ -50,6 +51,8 @@ public class SignInTests : IDisposable
         string cacheText = Encoding.UTF8.GetString(File.ReadAllBytes(Path.Combine(m_cacheDir, c_cacheFileName)));
         Assert.DoesNotContain(signIn.AccessToken, cacheText);
         Assert.DoesNotContain("RefreshToken", cacheText);
+        Assert.ThrowsAny<CryptographicException>(() => ProtectedData.Unprotect(File.ReadAllBytes(Path.Combine(m_cacheDir, c_cacheFileName)),
+            null, DataProtectionScope.LocalMachine));
 
         AuthenticationResult silent = await AcquireTokenSilent(NewLibrary(NewCacheCreator()));
 

@@ -39,7 +39,7 @@ internal static class ProtectedData
 
     private static byte[] CreateKey(byte[] optionalEntropy, DataProtectionScope scope)
     {
-        string owner = scope == DataProtectionScope.CurrentUser ? Environment.MachineName + "\\" + Environment.UserName : Environment.MachineName;
+        string owner = Environment.MachineName + (scope == DataProtectionScope.CurrentUser ? "\\" + Environment.UserName : string.Empty);
         return SHA256.HashData(Encoding.UTF8.GetBytes(owner).Concat(optionalEntropy ?? []).ToArray());
     }
 }

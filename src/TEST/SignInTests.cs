@@ -48,11 +48,11 @@ public class SignInTests : IDisposable
         Assert.False(string.IsNullOrEmpty(signIn.AccessToken));
         Assert.Equal(B2CConfig.c_PolicySignUpSignIn, signIn.ClaimsPrincipal.FindFirst("tfp")?.Value);
         Assert.True(cacheCreator.CacheFileExists());
-        string cacheText = Encoding.UTF8.GetString(File.ReadAllBytes(Path.Combine(m_cacheDir, c_cacheFileName)));
+        byte[] cache = File.ReadAllBytes(Path.Combine(m_cacheDir, c_cacheFileName));
+        string cacheText = Encoding.UTF8.GetString(cache);
         Assert.DoesNotContain(signIn.AccessToken, cacheText);
         Assert.DoesNotContain("RefreshToken", cacheText);
-        Assert.ThrowsAny<CryptographicException>(() => ProtectedData.Unprotect(File.ReadAllBytes(Path.Combine(m_cacheDir, c_cacheFileName)),
-            null, DataProtectionScope.LocalMachine));
+        Assert.ThrowsAny<CryptographicException>(() => ProtectedData.Unprotect(cache, null, DataProtectionScope.LocalMachine));
 
         AuthenticationResult silent = await AcquireTokenSilent(NewLibrary(NewCacheCreator()));
 

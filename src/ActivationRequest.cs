@@ -18,10 +18,10 @@ public class ActivationRequest
     private const string c_computerNameKey = "computerName";
     private const string c_platformKey = "platform";
     private const string c_platformValue = "PC";
-    private const string c_profileId = "profileId";
-    private const string c_clientVersion = "clientVersion";
-    private const string c_licenseCode = "licenseCode";
-    private const string c_hardwareId = "hardwareId";
+    private const string c_profileIdKey = "profileId";
+    private const string c_clientVersionKey = "clientVersion";
+    private const string c_licenseCodeKey = "licenseCode";
+    private const string c_hardwareIdKey = "hardwareId";
 
     /// <summary>
     /// Built once in the constructor; keys are fixed, only values vary per request.
@@ -34,8 +34,8 @@ public class ActivationRequest
     /// always inserted by the constructor, so this does not happen.
     /// </summary>
     internal KeyValuePair<string, string> RegistrationKeyEntry => m_requestDictionary.SingleOrDefault(p => p.Key == c_registrationKeyKey);
-    internal KeyValuePair<string, string> LicenseCodeEntry => m_requestDictionary.SingleOrDefault(p => p.Key == c_licenseCode);
-    internal KeyValuePair<string, string> HardwareIdEntry => m_requestDictionary.SingleOrDefault(p => p.Key == c_hardwareId);
+    internal KeyValuePair<string, string> LicenseCodeEntry => m_requestDictionary.SingleOrDefault(p => p.Key == c_licenseCodeKey);
+    internal KeyValuePair<string, string> HardwareIdEntry => m_requestDictionary.SingleOrDefault(p => p.Key == c_hardwareIdKey);
 
     /// <summary>
     /// Every field is an empty string except platform, which is always "PC".
@@ -59,10 +59,10 @@ public class ActivationRequest
             { c_platformKey, c_platformValue},
             { c_computerNameKey, argComputerName},
             { c_activationTokenKey, argActivationToken},
-            { c_profileId, argProfileId },
-            { c_clientVersion, argClientVersion ?? string.Empty },
-            { c_licenseCode, argLicenseCode },
-            { c_hardwareId, argHardwareId }
+            { c_profileIdKey, argProfileId },
+            { c_clientVersionKey, argClientVersion ?? string.Empty },
+            { c_licenseCodeKey, argLicenseCode },
+            { c_hardwareIdKey, argHardwareId }
         };
     }
 

@@ -17,10 +17,10 @@ public static class ActivationRequestMother
     private const string c_platformKey = "platform";
     public const string c_platformValue = "PC";
     private static readonly string c_computerNameValue = System.Environment.MachineName;
-    private const string c_profileId = "profileId";
-    private const string c_clientVersion = "clientVersion";
-    private const string c_licenseCode = "licenseCode";
-    private const string c_hardwareId = "hardwareId";
+    private const string c_profileIdKey = "profileId";
+    private const string c_clientVersionKey = "clientVersion";
+    private const string c_licenseCodeKey = "licenseCode";
+    private const string c_hardwareIdKey = "hardwareId";
 
     /// <summary>
     /// Builds a request with an empty email, the machine name as computer name and placeholder
@@ -97,10 +97,10 @@ public static class ActivationRequestMother
             { c_platformKey, argPlatformValue},
             { c_computerNameKey, argComputerNameValue},
             { c_activationTokenKey, argActivationTokenValue},
-            { c_profileId, argProfileIdValue },
-            { c_clientVersion, "16.0.0" },
-            { c_licenseCode, argLicenseCodeValue },
-            { c_hardwareId, argHardwareIdValue }
+            { c_profileIdKey, argProfileIdValue },
+            { c_clientVersionKey, "16.0.0" },
+            { c_licenseCodeKey, argLicenseCodeValue },
+            { c_hardwareIdKey, argHardwareIdValue }
         };
 
         // Indented formatting and this key insertion order must match ActivationRequest.Serialize

@@ -28,26 +28,19 @@ public static class ActivationRequestMother
     /// </summary>
     internal static ActivationRequest GetValidRequest()
     {
-        string emailKey = string.Empty;
-        string activationTokenKey = "activationTokenKey";
-        // The platform value lands in the computerName slot of the next overload, and the computer
-        // name lands in profileId, because the overload's parameter order differs from
-        // ActivationRequest's.
-        string platformKey = c_platformValue;
-        string computerNameKey = c_computerNameValue;
+        string emailValue = string.Empty;
+        string activationTokenValue = "activationTokenKey";
+        // The next overload does not use the platform value.
+        string platformValue = c_platformValue;
+        string computerNameValue = c_computerNameValue;
 
-
-        ActivationRequest request = GetValidRequest(emailKey, activationTokenKey, platformKey, computerNameKey);
-
-        return request;
+        return GetValidRequest(emailValue, activationTokenValue, platformValue, computerNameValue);
     }
 
     /// <summary>
-    /// The parameters are forwarded by position, so the platform and computer name values fill the
-    /// computer name and profile id slots of the request; the platform itself is always fixed
-    /// inside ActivationRequest.
+    /// The platform value is not used: the platform is always fixed inside ActivationRequest.
     /// </summary>
-    internal static ActivationRequest GetValidRequest(string emailKey, string activationTokenKey, string platformKey, string computerNameKey)
+    internal static ActivationRequest GetValidRequest(string emailValue, string activationTokenValue, string platformValue, string computerNameValue)
     {
         string registrationKey = "registrationKey";
         string profileIdValue = "e124332d-17a1-4c49-8e77-61e3f14fc65f";
@@ -55,8 +48,7 @@ public static class ActivationRequestMother
         string licenseCodeValue = "DEVICE123";
         string hardwareIdValue = "{84BD7F7F-2845-EBE5-E52C-2D191ED6E77A}";
 
-        ActivationRequest request = new ActivationRequest(registrationKey, emailKey, activationTokenKey, computerNameKey, profileIdValue, clientVersionValue, licenseCodeValue, hardwareIdValue);
-        return request;
+        return new ActivationRequest(registrationKey, emailValue, activationTokenValue, computerNameValue, profileIdValue, clientVersionValue, licenseCodeValue, hardwareIdValue);
     }
 
     /// <summary>
@@ -70,7 +62,7 @@ public static class ActivationRequestMother
             argProfileInfo = IProfileInfo.GetInitializedObject();
         }
         string registrationKey = argProfileInfo.GetStoredRegistrationKeyGuid();
-        string emailKeyValue = argProfileInfo.GetStoredAccountEmail();
+        string emailValue = argProfileInfo.GetStoredAccountEmail();
         string activationTokenValue = "activationTokenKey";
         string profileIdValue = argProfileInfo.GetStoredProfileID();
         string platformValue = c_platformValue;
@@ -78,9 +70,7 @@ public static class ActivationRequestMother
         string licenseCodeValue = string.Empty;
         string hardwareIdValue = string.Empty;
 
-        string json = GetValidRequestJsonString(registrationKey, emailKeyValue, activationTokenValue, profileIdValue, platformValue, computerNameValue, licenseCodeValue, hardwareIdValue);
-
-        return json;
+        return GetValidRequestJsonString(registrationKey, emailValue, activationTokenValue, profileIdValue, platformValue, computerNameValue, licenseCodeValue, hardwareIdValue);
     }
 
     /// <summary>
@@ -88,12 +78,12 @@ public static class ActivationRequestMother
     /// so a comparison with a request built through GetValidRequest ("16.0.1") differs in that
     /// field.
     /// </summary>
-    public static string GetValidRequestJsonString(string argRegistrationKey, string argEmailKeyValue, string argActivationTokenValue, string argProfileIdValue, string argPlatformValue, string argComputerNameValue, string argLicenseCodeValue, string argHardwareIdValue)
+    public static string GetValidRequestJsonString(string argRegistrationKey, string argEmailValue, string argActivationTokenValue, string argProfileIdValue, string argPlatformValue, string argComputerNameValue, string argLicenseCodeValue, string argHardwareIdValue)
     {
         Dictionary<string, string> requestDictionary = new Dictionary<string, string>()
         {
             { c_registrationKeyKey, argRegistrationKey },
-            { c_emailKey, argEmailKeyValue },
+            { c_emailKey, argEmailValue },
             { c_platformKey, argPlatformValue},
             { c_computerNameKey, argComputerNameValue},
             { c_activationTokenKey, argActivationTokenValue},
@@ -105,7 +95,6 @@ public static class ActivationRequestMother
 
         // Indented formatting and this key insertion order must match ActivationRequest.Serialize
         // for string equality to hold.
-        string json = JsonConvert.SerializeObject(requestDictionary, Formatting.Indented);
-        return json;
+        return JsonConvert.SerializeObject(requestDictionary, Formatting.Indented);
     }
 }

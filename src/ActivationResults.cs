@@ -43,6 +43,6 @@ public class ActivationResults
             return ActivationResponseEnum.UnknownError;
         }
 
-        return (ActivationResponseEnum)Enum.ToObject(typeof(ActivationResponseEnum), argHttpStatus);
+        return (ActivationResponseEnum)argHttpStatus;
     }
 }

@@ -35,7 +35,7 @@ public static class B2CConfig
     internal const int c_buildVersion = 7;
     internal const string c_tenantName = "vendorprod";
     internal const string c_clientId = "00000000-0000-0000-0000-000000000000";
-    private const string c_customDomain = "id.vendor.example";
+    internal const string c_customDomain = "id.vendor.example";
 
     internal const string c_signInSuccessURL = "https://www.vendor.example/desktop-authentication-complete?ui_locales={0}";
     internal const string c_signInErrorURL = "https://www.vendor.example/desktop-authentication-failed?ui_locales={0}";
@@ -48,12 +48,8 @@ public static class B2CConfig
     public const string c_activateCompanyVersion = "v1/";
     public const string c_deactivateVersion = "v3/";
     public const string c_functionsVersion = "v2/";
-    /// <summary>
-    /// These must agree with c_functionsBaseURL plus the version and path constants, for example
-    /// base + "v6/" + "activate".
-    /// </summary>
-    internal const string ActivateEndpoint = "https://id.vendor.example/api/v6/activate";
-    internal const string ActivateCompanyEndpoint = "https://id.vendor.example/api/v1/activate-company";
+    internal const string ActivateEndpoint = c_functionsBaseURL + c_activateVersion + c_activatePath;
+    internal const string ActivateCompanyEndpoint = c_functionsBaseURL + c_activateCompanyVersion + c_activateCompanyPath;
 
     //B2C Policies
     internal const string c_PolicySignUpSignIn = "B2C_1A_DESKTOP_V6_SIGNUP_SIGNIN";

@@ -205,7 +205,7 @@ public class B2CIdentityManagerLibrary : IIdentityManagerLibrary
 
                 // Both branches mark the user offline; the network check only chooses which
                 // analytics event is sent.
-                if (NetworkStatusHelper.IsConnectedToNetwork(m_identityAnalyticsReporter, "id.vendor.example"))
+                if (NetworkStatusHelper.IsConnectedToNetwork(m_identityAnalyticsReporter, B2CConfig.c_customDomain))
                 {
                     m_identityAnalyticsReporter.ReportSilentTokenRequestError();
                 }

@@ -200,7 +200,7 @@ public class B2CIdentityManagerLibrary : IIdentityManagerLibrary
                 Log.LogLine(Log.TraceLevel.Info, Log.TraceTag.IdentityManager,
                     $"Error occured in: {nameof(AcquireTokenSilent)}. " +
                     $"Error message: {e.Message}. " +
-                    $"Inner Exception: {e?.InnerException?.InnerException?.Message}. " +
+                    $"Inner Exception: {e.InnerException?.InnerException?.Message}. " +
                     $"Error code: {e.StatusCode}");
 
                 // Both branches mark the user offline; the network check only chooses which
@@ -222,7 +222,7 @@ public class B2CIdentityManagerLibrary : IIdentityManagerLibrary
                 Log.LogLine(Log.TraceLevel.Info, Log.TraceTag.IdentityManager,
                     $"Error occured in: {nameof(AcquireTokenSilent)}. " +
                     $"Error message: {e.Message}. " +
-                    $"Inner Exception: {e?.InnerException?.InnerException?.Message}. ");
+                    $"Inner Exception: {e.InnerException?.InnerException?.Message}. ");
 
                 //Used in Analytics
                 m_identityAnalyticsReporter.ReportSilentTokenCanceled();

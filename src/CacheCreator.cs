@@ -118,7 +118,7 @@ public class CacheCreator : ICacheCreator, ICachePathProvider
             if (Directory.Exists(m_cacheDir) is false && string.IsNullOrEmpty(CacheFilePath) is false)
             {
                 AddLogInfo("Msal cache - root directory do not exists. Root folder will be created");
-                new FileInfo(CacheFilePath)?.Directory?.Create();
+                new FileInfo(CacheFilePath).Directory?.Create();
                 AddLogInfo("Msal cache - root directory creation success");
             }
 

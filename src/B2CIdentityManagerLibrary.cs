@@ -76,7 +76,7 @@ public class B2CIdentityManagerLibrary : IIdentityManagerLibrary
     {
         //Ensure correct login.
         Log.LogLine(Log.TraceLevel.Info, Log.TraceTag.IdentityManager,
-            $"RemoveStoredAccounts about to remove cache accounts");
+            "RemoveStoredAccounts about to remove cache accounts");
 
         //If you use the same msal app after removing logout cache won't work
         IEnumerable<IAccount> accounts = await GetAccounts();
@@ -86,7 +86,7 @@ public class B2CIdentityManagerLibrary : IIdentityManagerLibrary
         if (!accounts.Any())
         {
             Log.LogLine(Log.TraceLevel.Info, Log.TraceTag.IdentityManager,
-                $"RemoveStoredAccounts did not found any cached accounts");
+                "RemoveStoredAccounts did not found any cached accounts");
             return;
         }
 

@@ -83,7 +83,7 @@ public class CacheSerializer
         // Checked outside the lock, so directory creation is not serialized with the write.
         if (m_cachePathProvider.CreateCacheRootDirectoryIfNotExists() is false)
         {
-            m_logFunction($"Msal cache - cache root directory has not beed created. Serialization failed!");
+            m_logFunction("Msal cache - cache root directory has not beed created. Serialization failed!");
 
             return false;
         }

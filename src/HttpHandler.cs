@@ -39,7 +39,7 @@ public sealed class HttpHandler
         {
             foreach (var status in argChain.ChainStatus)
             {
-                Log.LogLine(Log.TraceLevel.Info, Log.TraceTag.IdentityManager, $"Certificate validation chain error occured: " + status.StatusInformation);
+                Log.LogLine(Log.TraceLevel.Info, Log.TraceTag.IdentityManager, "Certificate validation chain error occured: " + status.StatusInformation);
             }
         }
 

@@ -14,13 +14,13 @@ public static class B2CConfig
     public const int c_requestTimeout240Seconds = 240;
     public const int c_requestTimeout30Seconds = 30;
 
-    //Api version
     internal const int c_tokenAcquisitionRetryDelayInSeconds = 10;
     /// <summary>
     /// With retries on, AcquireTokenSilent makes at most this many attempts, waiting the retry
     /// delay after each failed one.
     /// </summary>
     internal const int c_numberOfTokenAcquisitionRetryAttempts = 2;
+    //Api version
     internal const string c_apiVersion6 = "v6";
     internal const string c_apiVersion5 = "v5";
     internal const string c_apiVersion4 = "v4";

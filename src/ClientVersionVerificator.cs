@@ -19,7 +19,7 @@ public class ClientVersionVerificator : IClientVerificator
     }
 
     /// <summary>
-    /// Verifies if max version of newest license is lower than version of the current application.
+    /// Verifies if version of the current application is not higher than max version of newest license.
     /// </summary>
     public bool ValidateIfCurrentVersionCanRun([CanBeNull] Version argMaxVersion, bool acceptEmptyVersion = true)
     {
